@@ -1,0 +1,15 @@
+namespace LudumDare21
+{
+#if WINDOWS || XBOX
+    static class Program
+    {
+        static void Main(string[] args)
+        { 
+            using (Escape game = new Escape())
+            {
+                game.Run();
+            }
+        }
+    }
+#endif
+}
