@@ -101,8 +101,8 @@ namespace XPunk.Core
 			// on screen, not around the world origin.
 			matrix = a * Matrix.CreateTranslation(new Vector3(actualOrigin, 0));
 			// Built like the view matrix but with the origin shifted back by the full viewport
-			// size, so its inverse maps the camera position to the far corner of the view instead
-			// of the top-left.
+			// size, so it maps the screen's top-left point to the world point under the far corner
+			// of the view.
 			reverseOrigin = Matrix.Invert(a * Matrix.CreateTranslation(new Vector3(actualOrigin.X - XP.Engine.GraphicsDevice.Viewport.Width, actualOrigin.Y - XP.Engine.GraphicsDevice.Viewport.Height, 0)));
 			inverse = Matrix.Invert(matrix);
 
@@ -219,9 +219,9 @@ namespace XPunk.Core
 			get 
 			{
 				if (changed) updateMatrices();
-				// Transforming the camera position through the inverse gives the world point under
-				// the screen's top-left corner.
-				return Vector2.Transform(position, inverse).X;
+				// Transforming the screen's top-left corner through the inverse gives the world
+				// point under it.
+				return Vector2.Transform(Vector2.Zero, inverse).X;
 			}
 		}
 
@@ -230,7 +230,7 @@ namespace XPunk.Core
 			get 
 			{
 				if (changed) updateMatrices();	
-				return Vector2.Transform(position, reverseOrigin).X;
+				return Vector2.Transform(Vector2.Zero, reverseOrigin).X;
 			}
 		}
 
@@ -239,7 +239,7 @@ namespace XPunk.Core
 			get 
 			{
 				if (changed) updateMatrices();
-				return Vector2.Transform(position, inverse).Y;
+				return Vector2.Transform(Vector2.Zero, inverse).Y;
 			}
 		}
 
@@ -248,7 +248,7 @@ namespace XPunk.Core
 			get 
 			{
 				if (changed) updateMatrices();	
-				return Vector2.Transform(position, reverseOrigin).Y;
+				return Vector2.Transform(Vector2.Zero, reverseOrigin).Y;
 			}
 		}
 	}

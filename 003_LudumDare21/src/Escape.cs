@@ -10,8 +10,7 @@ using Microsoft.Xna.Framework.Media;
 namespace LudumDare21
 {
     /// <summary>
-    /// Game root: 640x384 logical screen, input names, the shared best score and music
-    /// visualisation data.
+    /// Game root: 640x384 logical screen, input names and the shared best score.
     /// </summary>
     public class Escape : Engine
     {
@@ -33,8 +32,6 @@ namespace LudumDare21
         /// Static so it survives a new Level after death; it is not saved between launches.
         /// </summary>
         public static long best = 0;
-
-        public static VisualizationData visualization;
 
         public Escape()
             : base(640, 384)
@@ -66,9 +63,6 @@ namespace LudumDare21
             // scene is started.
             Scene = new Level();
 
-            visualization = new VisualizationData();
-
-            MediaPlayer.IsVisualizationEnabled = true;
             MediaPlayer.IsRepeating = true;
         }
 
@@ -77,14 +71,6 @@ namespace LudumDare21
             base.LoadContent();
 
             Assets.Load(Content);
-        }
-
-        protected override void Update(GameTime gameTime)
-        {
-            // Fills the shared data once per frame before scenes update.
-            MediaPlayer.GetVisualizationData(visualization);
-
-            base.Update(gameTime);
         }
 
         /// <summary>

@@ -107,9 +107,9 @@ namespace LudumDare21
             intro = true;
             sprite.Play("dance");
 
-            Add(timerJump = new Timer(JUMP_TIME, finishJump, TimerTypes.OneShot, false));
-            Add(timerWallJump = new Timer(WALL_JUMP_TIME, finishWallJump, TimerTypes.OneShot, false));
-            Add(timerAutoJump = new Timer(SPRINGJUMP_AUTO, finishAutoJump, TimerTypes.OneShot, false));
+            Add(timerJump = new Timer(JUMP_TIME, finishJump, TimerTypes.Oneshot, false));
+            Add(timerWallJump = new Timer(WALL_JUMP_TIME, finishWallJump, TimerTypes.Oneshot, false));
+            Add(timerAutoJump = new Timer(SPRINGJUMP_AUTO, finishAutoJump, TimerTypes.Oneshot, false));
             Add(new Timer(12, runSound, TimerTypes.Looping, true));
         }
 

@@ -1,6 +1,6 @@
 namespace LudumDare21
 {
-#if WINDOWS || XBOX
+#if WINDOWS || XBOX || DESKTOPGL
     static class Program
     {
         static void Main(string[] args)

@@ -129,7 +129,7 @@ namespace LudumDare21
 
             Tween.ClearOnTarget(this);
 
-            Tween.Add(new Tween(this, (uint)(more ? 100 : 15), finishTween, updateTween, null, 0, 1, false));
+            Tween.Add(new Tween(this, more ? 100 : 15, finishTween, updateTween, null, 0, 1, false));
         }
 
         private void finishTween()

@@ -43,9 +43,9 @@ namespace LudumDare21
             }
 
             // Lines at y 100 and 300 match Level.ADD_LINE and MINUS_LINE.
-            Image i2 = new Image(XP.CreateRect(ScoreDisplay.Gain, 640, 1), 0, 100);
+            Image i2 = new Image(XP.CreateRect(ScoreDisplay.Gain, 640, 1), null, 0, 100);
             Add(i2);
-            Image i3 = new Image(XP.CreateRect(ScoreDisplay.Lose, 640, 1), 0, 300);
+            Image i3 = new Image(XP.CreateRect(ScoreDisplay.Lose, 640, 1), null, 0, 300);
             Add(i3);
         }
 

@@ -138,6 +138,9 @@ namespace XPunk.Core.Colliders
 
         public override bool Collides(Rectangle rect)
         {
+            // The mask and cells are relative to the entity, so the world rectangle is moved into
+            // the same space first.
+            rect.Offset(-entity.Position.X, -entity.Position.Y);
             // Only the overlap of the rectangle and the grid is scanned, so cell indices stay
             // inside the array.
             if (rect.Intersects(Mask))
