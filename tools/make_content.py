@@ -66,14 +66,13 @@ def song(path):
     xnb(path, [R + "SongReader", R + "Int32Reader"], s(os.path.basename(ogg)) + uleb(2) + struct.pack("<i", 1000))
 
 
-def font(path, size):
+def font(path, size, face="DejaVuSans", sheet_w=512):
     """ASCII 32..126 in DejaVu Sans, packed in rows on one texture."""
-    face = ImageFont.truetype("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", size)
+    face = ImageFont.truetype("/usr/share/fonts/truetype/dejavu/" + face + ".ttf", size)
     ascent, descent = face.getmetrics()
     height = ascent + descent
     chars = [chr(c) for c in range(32, 127)]
     widths = [max(1, int(round(face.getlength(c)))) for c in chars]
-    sheet_w = 512
     x = y = 0
     places = []
     for w in widths:
@@ -127,5 +126,88 @@ def ludumdare21():
     song(os.path.join(c, "music.xnb"))
 
 
+def atlas(folder, name, width, height, groups):
+    """groups: (names, w, h, colour); the names of a group share one region. Shelf-packed; a
+    name given as (name, x, y, w, h) is a region inside its group's."""
+    img = Image.new("RGBA", (width, height), (0, 0, 0, 0))
+    draw = ImageDraw.Draw(img)
+    lines = []
+    x = y = shelf = 0
+    for names, w, h, color in groups:
+        if x + w > width:
+            x = 0; y += shelf; shelf = 0
+        assert y + h <= height, name
+        draw.rectangle([x, y, x + w - 1, y + h - 1], fill=color)
+        # A darker edge shows each region's size and turn.
+        draw.rectangle([x, y, x + w - 1, y + h - 1], outline=tuple(c // 2 for c in color[:3]) + (255,), width=2)
+        for n in names:
+            if isinstance(n, tuple):
+                lines.append("%s %d %d %d %d" % (n[0], x + n[1], y + n[2], n[3], n[4]))
+            else:
+                lines.append("%s %d %d %d %d" % (n, x, y, w, h))
+        x += w; shelf = max(shelf, h)
+    xnb(os.path.join(folder, name + ".xnb"), [R + "Texture2DReader, Microsoft.Xna.Framework.Graphics" + XNA], texture_body(img))
+    with open(os.path.join(folder, name + ".txt"), "w") as f:
+        f.write("\n".join(lines) + "\n")
+
+
+def ld30():
+    c = os.path.join(ROOT, "002_LD30", "Content")
+    nums = lambda fmt, n, first=0: [fmt % i for i in range(first, first + n)]
+    atlas(c, "Atlas", 1280, 1024, [
+        (["Bullets/beam0", "Bullets/beam1", "Bullets/beam2"], 1280, 240, (255, 240, 120, 200)),
+        (nums("Player/grab_%02d", 10, 1), 188, 188, (230, 190, 60, 255)),
+        (["Player/dead"], 188, 188, (120, 120, 120, 255)),
+        (["Player/floating"], 188, 188, (140, 190, 255, 255)),
+        (nums("Player/dash_%02d", 3, 1), 188, 188, (255, 140, 40, 255)),
+        (["Player/beam_01", "Player/beam_02"], 196, 196, (80, 230, 230, 255)),
+        (["Player/pose1_body", "Player/pose2_body", "Player/pose3_body"], 200, 200, (90, 140, 230, 255)),
+        (["Player/pose1_body_attack", "Player/pose2_body_attack", "Player/pose3_body_attack"], 200, 200, (150, 190, 255, 255)),
+        (["Player/pose1_arm", "Player/pose2_arm", "Player/pose3_arm"], 130, 130, (40, 70, 160, 255)),
+        (["title/wasd"], 240, 176, (240, 240, 240, 255)),
+        (["title/attack"], 176, 176, (240, 200, 200, 255)),
+        (["title/dash"], 176, 176, (200, 240, 200, 255)),
+        (["Player/slash"], 160, 80, (255, 255, 255, 220)),
+        (["Enemies/tetherLord", "Enemies/tetherLordSnap"], 136, 124, (220, 60, 200, 255)),
+        (["arrow"], 128, 128, (255, 230, 0, 255)),
+        (["dust"], 128, 128, (255, 255, 255, 160)),
+        (["powerorb"], 128, 128, (120, 255, 255, 255)),
+        (["swirly"], 128, 128, (255, 255, 255, 160)),
+        (["Enemies/charger"], 100, 100, (220, 40, 40, 255)),
+        (["Enemies/chargerDead"], 100, 100, (110, 30, 30, 255)),
+        (["Enemies/bigShooterIdle", "Enemies/bigShooterAim0", "Enemies/bigShooterAim1"], 80, 80, (150, 70, 220, 255)),
+        (["Enemies/littlePenguin"], 70, 64, (250, 250, 250, 255)),
+        (["Enemies/littlePenguinDead"], 70, 64, (110, 110, 110, 255)),
+        (nums("Enemies/focus%d", 3) + ["Enemies/shooterAim0", "Enemies/shooterAim1", "Enemies/shooterIdle", "Enemies/shooterShot"], 64, 64, (60, 200, 90, 255)),
+        (["Player/sword"], 64, 64, (220, 220, 255, 255)),
+        (["CursorBeam"], 62, 62, (255, 255, 255, 255)),
+        (nums("Bullets/shot%d", 4), 32, 32, (255, 150, 200, 255)),
+        (nums("Bullets/shot%dA", 4), 32, 32, (255, 40, 60, 255)),
+        (["Enemies/tether"], 32, 32, (255, 43, 18, 255)),
+    ])
+    frames = [("explosion", 0, 0, 768, 512)]
+    atlas(c, "PlanetAtlas", 1792, 1024, [
+        (["Logo"], 760, 500, (255, 210, 80, 255)),
+        (["asteroid1_0", "asteroid1_1", "asteroid3_0"], 64, 64, (150, 120, 100, 255)),
+        (["asteroid2_0", "asteroid2_1"], 100, 100, (130, 100, 80, 255)),
+        (frames, 768, 512, (255, 120, 30, 230)),
+    ] + [(["Planets/%d" % i, ("Planets/%dbrokenleft" % i, 0, 0, 256, 512), ("Planets/%dbrokenright" % i, 256, 0, 256, 512)],
+          512, 512, color) for i, color in ((1, (60, 160, 90, 255)), (2, (70, 110, 200, 255)), (3, (200, 110, 70, 255)))])
+    for name, color in (("space", (8, 8, 30, 255)), ("stars", (0, 0, 0, 0)), ("clouds", (0, 0, 0, 0)), ("beamOverlay", (255, 255, 255, 255))):
+        texture(os.path.join(c, name + ".xnb"), 64, 64, color)
+    bounds = Image.new("RGBA", (1280, 1280), (0, 0, 0, 0))
+    ImageDraw.Draw(bounds).rectangle([24, 24, 1255, 1255], outline=(255, 255, 255, 255), width=8)
+    xnb(os.path.join(c, "bounds.xnb"), [R + "Texture2DReader, Microsoft.Xna.Framework.Graphics" + XNA], texture_body(bounds))
+    font(os.path.join(c, "TimerFont.xnb"), 64, "DejaVuSans-Bold", 1024)
+    song(os.path.join(c, "music.xnb"))
+    song(os.path.join(c, "menuMusic.xnb"))
+    names = ["whisper", "title", "hit", "hitEnemy", "dash", "beam", "planetGot", "planetLost", "planetExplosion", "planetDrain"]
+    for base, count in (("sword", 2), ("explosion", 2), ("laser", 3), ("voiceHit", 15), ("voiceLaugh", 8), ("voiceDeath", 14)):
+        names += nums(base + "%d", count)
+    for name in names:
+        sound(os.path.join(c, "SFX", name + ".xnb"))
+
+
 if __name__ == "__main__":
     ludumdare21()
+    ld30()
