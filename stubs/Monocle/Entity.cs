@@ -132,9 +132,13 @@ namespace Monocle
             }
         }
 
+        /// <summary>
+        /// Only the other entity's Collidable counts: an entity that is not collidable itself can
+        /// still look for others.
+        /// </summary>
         public bool CollideCheck(Entity other)
         {
-            return other != this && Collidable && other.Collidable && collider != null && collider.Collide(other);
+            return other != this && other.Collidable && collider != null && collider.Collide(other);
         }
 
         public bool CollideCheck<T>() where T : Entity
@@ -151,7 +155,7 @@ namespace Monocle
 
         public bool CollideLine(Vector2 from, Vector2 to)
         {
-            return Collidable && collider != null && collider.CollideLine(from, to);
+            return collider != null && collider.CollideLine(from, to);
         }
 
         /// <summary>
