@@ -153,7 +153,7 @@ namespace Monocle
             }
         }
 
-        public void Start()
+        private void Start()
         {
             started = true;
             timeLeft = duration;

@@ -10,7 +10,7 @@ namespace Monocle
     /// </summary>
     public class Engine : Game
     {
-        public static Engine Instance { get; private set; }
+        internal static Engine Instance { get; private set; }
         public static int Width { get; private set; }
         public static int Height { get; private set; }
         /// <summary>

@@ -101,11 +101,6 @@ namespace Monocle
             this.buttons = buttons;
         }
 
-        public bool Check
-        {
-            get { return check; }
-        }
-
         public bool Pressed
         {
             get { return pressed || bufferCounter > 0; }
