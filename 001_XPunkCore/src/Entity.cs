@@ -187,9 +187,10 @@ namespace XPunk.Core
                 return null;
             }
 
+            // The entity itself is skipped, since it is in the list of its own tag.
             foreach (Entity e in others)
             {
-                if (Collides(e))
+                if (e != this && Collides(e))
                 {
                     return e;
                 }
@@ -256,7 +257,7 @@ namespace XPunk.Core
             List<Entity> list = new List<Entity>();
             foreach (Entity e in others)
             {
-                if (Collides(e))
+                if (e != this && Collides(e))
                 {
                     list.Add(e);
                 }

@@ -76,8 +76,10 @@ namespace XPunk.Core
             // frame.
             if (toAdd.Count > 0)
             {
-                foreach (Entity entity in toAdd)
+                // By index, so entities that an Added hook adds join in this same pass.
+                for (int i = 0; i < toAdd.Count; i++)
                 {
+                    Entity entity = toAdd[i];
                     entities.Add(entity);
                     entity.scene = this;
                     entity.Added();
@@ -156,8 +158,15 @@ namespace XPunk.Core
         public Entity Remove(Entity entity)
         {
             // The slot is set to null rather than removed so an update loop in progress keeps
-            // valid indices. The entity's tags are not removed from tagBook.
-            entities[entities.FindIndex(e => e == entity)] = null;
+            // valid indices. The entity's tags are not removed from tagBook. An entity still
+            // queued is only dropped from the queue, and one already removed is left as it is.
+            int index = entities.FindIndex(e => e == entity);
+            if (index < 0)
+            {
+                toAdd.Remove(entity);
+                return entity;
+            }
+            entities[index] = null;
             entity.Removed();
             entity.scene = null;
             return entity;

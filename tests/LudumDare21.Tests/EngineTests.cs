@@ -34,6 +34,12 @@ namespace LudumDare21.Tests
             public override void Render(SpriteBatch spriteBatch) { Renders++; base.Render(spriteBatch); }
         }
 
+        private class Parent : Entity
+        {
+            public Entity Child = new Entity();
+            public override void Added() { Scene.Add(Child); }
+        }
+
         private static Entity Box(Scene scene, int x, int y, int w, int h)
         {
             Entity e = new Entity(x, y);
@@ -109,8 +115,17 @@ namespace LudumDare21.Tests
             Assert.Null(a.Scene);
             Assert.False(scene.Contains(a));
             Assert.Equal(2, scene.Count);
+            scene.Remove(a);
+            Entity queued = scene.Add(new Entity());
+            scene.Remove(queued);
             Step();
             Assert.Equal(1, scene.Count);
+            Assert.False(scene.Contains(queued));
+
+            Parent parent = new Parent();
+            scene.Add(parent);
+            Step();
+            Assert.True(scene.Contains(parent) && scene.Contains(parent.Child));
         }
 
         [Fact]
@@ -132,6 +147,8 @@ namespace LudumDare21.Tests
             Assert.False(a.Collides(new Point(18, 17)));
             Assert.Same(b, a.Collides(new List<Entity> { far, b }));
             Assert.Null(a.Collides("wall"));
+            Assert.Null(far.Collides("wall"));
+            Assert.Empty(far.GetCollisions("wall"));
             Assert.Same(far, a.Collides("wall", new XPoint(38, 38)));
             Assert.Equal(new List<Entity> { b }, a.GetCollisions(new List<Entity> { far, b }));
 
@@ -169,8 +186,10 @@ namespace LudumDare21.Tests
 
             SpriteFont font = LudumDare21.Assets.FonScore;
             Label label = new Label(font, "Top: 0", HAlign.Center, VAlign.Bottom);
+            Vector2 size = font.MeasureString("Top: 0");
+            Assert.Equal(new Vector2(-size.X / 2, -size.Y), Get<Vector2>(label, "offset"));
             label.Text = "x12";
-            Vector2 size = font.MeasureString("x12");
+            size = font.MeasureString("x12");
             Assert.Equal(size.X, label.Width);
             Assert.Equal(new Vector2(-size.X / 2, -size.Y), Get<Vector2>(label, "offset"));
             label.HAlign = HAlign.Right;
@@ -185,10 +204,11 @@ namespace LudumDare21.Tests
             Assert.Equal(1u, sprite.Frame);
             for (int i = 0; i < 8; i++) sprite.Update();
             Assert.Equal(3u, sprite.Frame);
-            Assert.Equal(3, ends);
+            Assert.Equal(1, ends);
             sprite.Play("walk", true);
             sprite.Update(); sprite.Update();
             Assert.Equal(2u, sprite.Frame);
+            Assert.Equal(1, ends);
             sprite.Play("still");
             sprite.Update(); sprite.Update();
             Assert.Equal(5u, sprite.Frame);
@@ -287,6 +307,7 @@ namespace LudumDare21.Tests
             Assert.True(loop.Active);
             Assert.False(keep.Active);
             Assert.Equal(2u, keep.TimeLeft);
+            Assert.StartsWith("Timer: 1 / 1, Oneshot", new Timer().ToString());
 
             List<uint> log = new List<uint>();
             Timeline line = new Timeline(TimelineTypes.Looping);
@@ -312,6 +333,14 @@ namespace LudumDare21.Tests
             Assert.Null(one.Entity);
             Assert.False(persist.Active);
             Assert.Equal(0u, persist.Time);
+
+            int zeros = 0;
+            Timeline atZero = new Timeline(TimelineTypes.Looping);
+            atZero.AddEvent(0, () => Assert.True(++zeros < 10));
+            atZero.Active = true;
+            e.Add(atZero);
+            e.Update(); e.Update();
+            Assert.Equal(2, zeros);
         }
 
         [Fact]
@@ -332,6 +361,13 @@ namespace LudumDare21.Tests
             Tween.ClearOnTarget(target);
             Step();
             Assert.Equal(0.5f, forever.Percent);
+
+            // One tween ends and leaves its slot empty; the next clears its own target, itself
+            // included, from its complete callback.
+            Tween.Add(new Tween(target, 1, null));
+            Tween.Add(new Tween(target, 1, () => { done++; Tween.ClearOnTarget(target); }));
+            Step(2);
+            Assert.Equal(3, done);
 
             foreach (Tween.TweenEase ease in new Tween.TweenEase[] { Ease.backIn, Ease.cubeOut, Ease.cubeInOut })
             {

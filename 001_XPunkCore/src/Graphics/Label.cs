@@ -18,6 +18,8 @@ namespace XPunk.Core.Graphics
             this.text = text;
             this.hAlign = hAlign;
             this.vAlign = vAlign;
+            updateHOffset();
+            updateVOffset();
         }
 
         /// <summary>

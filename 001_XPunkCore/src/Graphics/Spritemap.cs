@@ -113,13 +113,12 @@ namespace XPunk.Core.Graphics
 						else
 						{
 							currentAnim = null;
+							if (EndCallback != null) EndCallback();
 						}
 					}
 					else
 						frameID++;
 					if (currentAnim != null) Frame = currentAnim.frames[frameID];
-					// Fires on every frame step, not only when a non-looping animation ends.
-					if (EndCallback != null) EndCallback();
 				}
 			}
 		}

@@ -58,10 +58,12 @@ namespace XPunk.Core.Logics
                 eventNum++;
 
                 // The end is handled right after the last event fires, so a looping timeline
-                // restarts at time 0 without running any more updates first.
+                // restarts at time 0 without running any more updates first. Events at time 0 then
+                // wait for the next Update.
                 if (eventNum >= events.Count)
                 {
                     ReachEnd();
+                    break;
                 }
             }
         }
@@ -109,7 +111,7 @@ namespace XPunk.Core.Logics
             string s = "Timeline: " + Time + ", " + Type.ToString();
             for (int i = 0; i < events.Count; i++)
             {
-                s += "\n\t" + events[i].Time + "\t" + events[i].Callback.Method.ToString();
+                s += "\n\t" + events[i].Time + "\t" + events[i].Callback?.Method.ToString();
             }
             return s;
         }

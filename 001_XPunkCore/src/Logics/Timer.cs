@@ -56,7 +56,7 @@ namespace XPunk.Core.Logics
 
         public override string ToString()
         {
-            return "Timer: " + TimeLeft + " / " + Duration + ", " + Type + ", " + Callback.Method.ToString();
+            return "Timer: " + TimeLeft + " / " + Duration + ", " + Type + ", " + Callback?.Method.ToString();
         }
     }
 }

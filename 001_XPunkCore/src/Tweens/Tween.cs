@@ -61,8 +61,8 @@ namespace XPunk.Core.Tweens
         /// </summary>
         public static void ClearOnTarget(object target)
         {
-            // Targets are compared by reference.
-            tweens.RemoveAll(t => t.target == target);
+            // Targets are compared by reference; slots nulled by Clear are skipped.
+            tweens.RemoveAll(t => t != null && t.target == target);
         }
 
         #endregion
@@ -175,10 +175,13 @@ namespace XPunk.Core.Tweens
 
         public void Clear()
         {
-            // Must only be called while this tween is still in the list; FindIndex returns −1
-            // otherwise.
-            tweens[tweens.FindIndex(t => t == this)] = null;
-            removed = true;
+            // A tween already cleared, as by its own complete callback, is no longer in the list.
+            int index = tweens.FindIndex(t => t == this);
+            if (index >= 0)
+            {
+                tweens[index] = null;
+                removed = true;
+            }
         }
 
         public override string ToString()
