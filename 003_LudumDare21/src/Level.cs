@@ -191,7 +191,8 @@ namespace LudumDare21
                 levelUp();
             }
 
-            if (!player.Dead)
+            // Nothing is scored on the title or during the intro zoom.
+            if (!player.Dead && !player.intro)
             {
                 score += multiplier;
             }

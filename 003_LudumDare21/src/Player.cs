@@ -527,10 +527,11 @@ namespace LudumDare21
                 Assets.SndDuckjump.Play();
                 timerJump.Duration = DUCKJUMP_TIME;
                 timerJump.Start();
-                // A duck jump throws the player at full run speed the way they face. Steering
-                // stays locked for DUCKJUMP_NOCON frames of the longer DUCKJUMP_TIME jump.
+                // A duck jump throws the player at full run speed the way they face; a flipped
+                // sprite faces right. Steering stays locked for DUCKJUMP_NOCON frames of the longer
+                // DUCKJUMP_TIME jump.
                 hSpeed = MAX_RUN;
-                if (sprite.FlipX)
+                if (!sprite.FlipX)
                     hSpeed *= -1f;
                 ducking = false;
                 wallJumping = true;

@@ -22,10 +22,13 @@ namespace LudumDare21.Tests
             Step(30);
             Assert.True(player.intro);
             Assert.True(level.Contains(Get<Title>(level, "title")));
+            Assert.Equal(0, level.Score);
 
             Tap(Keys.Space);
             Assert.False(level.Contains(Get<Title>(level, "title")));
-            Step(75);
+            Step(40);
+            Assert.Equal(0, level.Score);
+            Step(35);
             Assert.Equal(1, XP.Camera.ZoomXY, 3);
             Assert.False(player.intro);
 
@@ -97,7 +100,7 @@ namespace LudumDare21.Tests
         public void DuckingStopsRunningAndADuckJumpFliesSideways()
         {
             Playground(out Player player);
-            Hold(Keys.Left);
+            Hold(Keys.Right);
             Step(3);
             Hold(Keys.Down);
             Step(20);
