@@ -26,6 +26,7 @@ namespace LD30
 			this.rotation = Calc.NextFloat(Calc.Random, 6.28318548f);
 			this.origin = moveFrom;
 			this.color = col;
+			this.percent = 0f;
 			this.Visible = false;
 			// With a delay the particle stays hidden and still until the alarm calls SetTween,
 			// since percent is zero until then.

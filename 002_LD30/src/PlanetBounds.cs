@@ -168,7 +168,12 @@ namespace LD30
 				else
 				{
 					if (Color == Color.Aqua)
+					{
 						Sounds.PlanetLost.Play();
+						// Leaving the zone ends the countdown's slowdown; it comes back on the way in.
+						if (Time <= 1.5f && !finished)
+							Engine.TimeRate = 1f;
+					}
 
 					if (flash)
 						Color = Color.Red;

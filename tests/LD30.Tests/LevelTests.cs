@@ -39,6 +39,13 @@ namespace LD30.Tests
             Assert.NotEqual(Color.Aqua, bounds.Color);
 
             player.Position = planet.Position + new Vector2(500, 0);
+            for (int i = 0; i < 1200 && bounds.Time > 1f; i++) Step();
+            Assert.True(Engine.TimeRate < 1);
+            player.Position = planet.Position + new Vector2(700, 0);
+            Step();
+            Assert.Equal(1f, Engine.TimeRate);
+
+            player.Position = planet.Position + new Vector2(500, 0);
             for (int i = 0; i < 1200 && !planet.Breaking; i++) Step();
             Assert.True(planet.Breaking);
             Assert.Equal(1f, Engine.TimeRate);
