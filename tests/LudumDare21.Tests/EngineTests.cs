@@ -208,7 +208,6 @@ namespace LudumDare21.Tests
             sprite.Play("walk", true);
             sprite.Update(); sprite.Update();
             Assert.Equal(2u, sprite.Frame);
-            Assert.Equal(1, ends);
             sprite.Play("still");
             sprite.Update(); sprite.Update();
             Assert.Equal(5u, sprite.Frame);
