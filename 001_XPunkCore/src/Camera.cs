@@ -40,9 +40,9 @@ namespace XPunk.Core
 		{
 			// The smaller of the two ratios keeps the whole game area visible, e.g. 1280x720 over
 			// a 640x480 game gives min(2, 1.5) = 1.5.
-			scale = (float)Math.Min(
-					  (float)width / (float)gameWidth,
-					  (float)height / (float)gameHeight);
+			scale = Math.Min(
+					  (float)width / gameWidth,
+					  (float)height / gameHeight);
 
 			XP.Engine.graphics.PreferredBackBufferWidth = width;
 			XP.Engine.graphics.PreferredBackBufferHeight = height;
