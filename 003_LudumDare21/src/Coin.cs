@@ -22,7 +22,7 @@ namespace LudumDare21
         {
             Add(image = new Image(Assets.TexCoin));
             image.Position = START;
-            Depth = 0.4f;
+            Depth = Escape.DEPTH_ITEMS;
             Collider = new Hitbox(-4, -4, 8, 8);
         }
 

@@ -16,7 +16,7 @@ namespace LudumDare21
         public Corpse(int x, int y)
             : base(x, y, false, true, false)
         {
-            Depth = 0.15f;
+            Depth = Escape.DEPTH_CORPSE;
 
             startY = y;
 

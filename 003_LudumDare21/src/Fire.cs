@@ -26,7 +26,7 @@ namespace LudumDare21
         public Fire()
             : base(0, 386, true, true, false)
         {
-            this.Depth = 0.1f;
+            this.Depth = Escape.DEPTH_FIRE;
             Texture2D tex = XP.CreateRect(Color.OrangeRed, 20, 20);
 
             images = new Image[AMOUNT];

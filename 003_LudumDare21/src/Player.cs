@@ -77,7 +77,7 @@ namespace LudumDare21
         public Player(int x, int y)
             : base(x, y, true, true, false)
         {
-            Depth = 0.5f;
+            Depth = Escape.DEPTH_PLAYER;
         }
 
         public override void Added()

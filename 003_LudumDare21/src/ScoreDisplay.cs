@@ -35,7 +35,7 @@ namespace LudumDare21
         public ScoreDisplay()
             : base(320, 0, true, true, false)
         {
-            this.Depth = 0.8f;
+            this.Depth = Escape.DEPTH_SCORE;
             Image bdr;
             Add(bdr = new Image(XP.CreateHollowRect(Color.White, BAR_WIDTH + 2, BAR_HEIGHT + 2), null, -(BAR_WIDTH / 2) - 1, 23));
             bdr.Color = new Color(0, 0, 0, 100);

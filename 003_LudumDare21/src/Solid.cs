@@ -37,7 +37,7 @@ namespace LudumDare21
             this.level = level;
             this.player = player;
 
-            Depth = 0.2f;
+            Depth = Escape.DEPTH_BLOCKS;
 
             Collider = new Hitbox(width, height);
 

@@ -12,7 +12,7 @@ namespace LudumDare21
         public Title()
             : base(320, 192, false, true)
         {
-            Depth = 0.1f;
+            Depth = Escape.DEPTH_TITLE;
 
             Image img = new Image(Assets.TexTitle);
             img.Position.X = -img.Texture.Width / 2;
