@@ -55,7 +55,7 @@ namespace LudumDare21
 
                 // DateTime ticks are 100 ns, so 10,000,000 per second; e.g. an average of 166,667
                 // ticks gives about 60 fps.
-                return 10000000f / (sum / (float)SAMPLE_SIZE);
+                return TimeSpan.TicksPerSecond / (sum / (float)SAMPLE_SIZE);
             }
         }
 

@@ -86,7 +86,7 @@ namespace LudumDare21
 
             Add(physics = new Physics());
 
-            Add(sprite = new Spritemap(Assets.TexPlayer, HEIGHT, JUMP_TIME, null, -2, -4));
+            Add(sprite = new Spritemap(Assets.TexPlayer, 12, 16, null, -2, -4));
             sprite.Origin = new Vector2(6, 8);
             sprite.Position = new XPoint(4, 4);
 
@@ -228,7 +228,7 @@ namespace LudumDare21
                             // Snaps to the right face of that solid and moves up 3 pixels, so the
                             // player now clings to its side.
                             Position.X = s.Collider.ActualMask.X + s.Collider.ActualMask.Width;
-                            Position.Y -= 3;
+                            Position.Y -= LEDGE;
                             hSpeed = 0f;
                             clingdir = ClingDir.Left;
                         }
@@ -238,7 +238,7 @@ namespace LudumDare21
                             if (s != null)
                             {
                                 Position.X = s.Collider.ActualMask.X - WIDTH;
-                                Position.Y -= 3;
+                                Position.Y -= LEDGE;
                                 hSpeed = 0f;
                                 clingdir = ClingDir.Right;
                             }
@@ -262,7 +262,7 @@ namespace LudumDare21
                             // Stands the player on the ledge and hops them over it with a small
                             // upward and sideways push.
                             Position.Y = s.Collider.ActualMask.Y - HEIGHT;
-                            Position.X += 3;
+                            Position.X += LEDGE;
                             vSpeed = OVER_EDGE;
                             clinging = false;
                             Assets.SndOveredge.Play();
@@ -274,7 +274,7 @@ namespace LudumDare21
                             if (s != null)
                             {
                                 Position.Y = s.Collider.ActualMask.Y + s.Collider.ActualMask.Height;
-                                Position.X += 3;
+                                Position.X += LEDGE;
                                 vSpeed = 0f;
                                 clingdir = ClingDir.Top;
                             }
@@ -294,7 +294,7 @@ namespace LudumDare21
                         if (s != null)
                         {
                             Position.Y = s.Collider.ActualMask.Y - HEIGHT;
-                            Position.X -= 3;
+                            Position.X -= LEDGE;
                             vSpeed = OVER_EDGE;
                             clinging = false;
                             Assets.SndOveredge.Play();
@@ -308,7 +308,7 @@ namespace LudumDare21
                             if (s != null)
                             {
                                 Position.Y = s.Collider.ActualMask.Y + s.Collider.ActualMask.Height;
-                                Position.X -= 3;
+                                Position.X -= LEDGE;
                                 vSpeed = 0f;
                                 clingdir = ClingDir.Top;
                             }

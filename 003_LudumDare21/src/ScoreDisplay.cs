@@ -40,7 +40,7 @@ namespace LudumDare21
             Add(bdr = new Image(XP.CreateHollowRect(Color.White, BAR_WIDTH + 2, BAR_HEIGHT + 2), null, -(BAR_WIDTH / 2) - 1, 23));
             bdr.Color = new Color(0, 0, 0, 100);
 
-            Add(upgradeBar = new Image(XP.CreateRect(Color.White, BAR_WIDTH, BAR_HEIGHT), new Rectangle?(new Rectangle(0, 0, 0, BAR_HEIGHT)), -(BAR_WIDTH / 2), 24));
+            Add(upgradeBar = new Image(XP.CreateRect(Color.White, BAR_WIDTH, BAR_HEIGHT), new Rectangle(0, 0, 0, BAR_HEIGHT), -(BAR_WIDTH / 2), 24));
             colorEnd = upgradeBar.Color = Normal;
             Add(scoreLabel = new Label(Assets.FonScore, "0", HAlign.Center, VAlign.Center, 0, TEXT_Y));
             Add(multLabel = new Label(Assets.FonScore, "x1", HAlign.Left, VAlign.Top, 176, BAR_Y - 12));

@@ -42,11 +42,11 @@ namespace LudumDare21
                 clouds[i].Color = Color.Lerp(bg.Color, Color.White, 0.5f);
             }
 
-            // Lines at y 100 and 300 match Level.ADD_LINE and MINUS_LINE.
-            Image i2 = new Image(XP.CreateRect(ScoreDisplay.Gain, 640, 1), null, 0, 100);
-            Add(i2);
-            Image i3 = new Image(XP.CreateRect(ScoreDisplay.Lose, 640, 1), null, 0, 300);
-            Add(i3);
+            // Guide lines at the heights of the two score zones.
+            Image addLine = new Image(XP.CreateRect(ScoreDisplay.Gain, 640, 1), null, 0, Level.ADD_LINE);
+            Add(addLine);
+            Image minusLine = new Image(XP.CreateRect(ScoreDisplay.Lose, 640, 1), null, 0, Level.MINUS_LINE);
+            Add(minusLine);
         }
 
         public override void Removed()
