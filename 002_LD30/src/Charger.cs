@@ -125,7 +125,7 @@ namespace LD30
 			}
 			else
 			{
-				rotation = this.lookAngle + this.angleWiggler.Value * 30f * 0.0174532924f;
+				rotation = this.lookAngle + this.angleWiggler.Value * 30f * Calc.DegToRad;
 				// Keeps the last living angle so the death spin starts from where it was facing.
 				this.deadAngle = rotation;
 			}

@@ -23,7 +23,7 @@ namespace LD30
 		public void Initialize(Vector2 moveFrom, Vector2 position, Color col, float delay = 0f)
 		{
 			this.Position = position;
-			this.rotation = Calc.NextFloat(Calc.Random, 6.28318548f);
+			this.rotation = Calc.NextFloat(Calc.Random, MathHelper.TwoPi);
 			this.origin = moveFrom;
 			this.color = col;
 			this.percent = 0f;
@@ -40,7 +40,7 @@ namespace LD30
 		public void SetTween()
 		{
 			this.Visible = true;
-			Tween tween = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeOut, 1f, true);
+			Tween tween = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeOut, Duration, true);
 			base.Add(tween);
 			tween.OnUpdate = new System.Action<Tween>(this.UpdateTween);
 			tween.OnComplete = new System.Action<Tween>(this.EndTween);
@@ -57,14 +57,14 @@ namespace LD30
 		{
 			// Speed scales with the eased percent, so the particle speeds up as it fades; at
 			// percent 0.5 it moves 40 units per second away from moveFrom.
-			this.Position += Calc.SafeNormalize(this.Position - this.origin, 80f * this.percent * Engine.DeltaTime);
+			this.Position += Calc.SafeNormalize(this.Position - this.origin, Speed * this.percent * Engine.DeltaTime);
 			base.Update();
 		}
 		public override void Render()
 		{
 			// Alpha and scale both follow percent; scale reaches 0 at the end, and rotation gains
 			// up to 0.39 rad over the tween.
-			Draw.Texture(LD30Game.Atlas["dust"], this.Position, this.color * this.percent, new Vector2(64f, 64f), 1f * (1f - this.percent), this.rotation + 0.392699093f * this.percent);
+			Draw.Texture(LD30Game.Atlas["dust"], this.Position, this.color * this.percent, new Vector2(64f, 64f), Scale * (1f - this.percent), this.rotation + 0.392699093f * this.percent);
 		}
 	}
 }

@@ -97,7 +97,7 @@ namespace LD30
 			}
 			float scale = 1.4f + 0.1f * this.scaleSine.Value + 0.3f * this.scaleWiggler.Value;
 			// Sways up to 20 degrees with the scale sine while alive.
-			float rotation = this.scaleSine.ValueOverTwo * 20f * 0.0174532924f;
+			float rotation = this.scaleSine.ValueOverTwo * 20f * Calc.DegToRad;
 			if (!this.Dead)
 			{
 				this.deadAngle = rotation;
@@ -162,7 +162,7 @@ namespace LD30
                 this.scaleSine.Rate /= 5f;
                 // Player state 4 suppresses firing; the shot is also skipped if dead or no player
                 // was seen.
-                if (!this.Dead && this.targetPlayer != null && this.targetPlayer.State.State != 4)
+                if (!this.Dead && this.targetPlayer != null && this.targetPlayer.State.State != Player.ST_DEAD)
                 {
                     // Fires only within 800 units (800 squared is 640000).
                     if ((this.Position - this.targetPlayer.Position).LengthSquared() <= 640000f)

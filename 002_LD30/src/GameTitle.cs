@@ -105,7 +105,7 @@ namespace LD30
 			Add(tween);
 
 			player.HasSword = true;
-			player.State.State = 5;
+			player.State.State = Player.ST_SWORD;
 			Scene.Remove(sword);
 
 			Add(tween = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeInOut, 0.5f, true));
@@ -158,7 +158,7 @@ namespace LD30
 			yield return 0.8f;
 
 			AllowCameraMovement = true;
-			player.State.State = 3;
+			player.State.State = Player.ST_BEAM;
 
 			// Assumes a Spawner is already in the scene; a missing one would throw here.
 			var spawner = Scene.Tracker.GetEntity<Spawner>();

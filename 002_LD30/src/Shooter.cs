@@ -34,7 +34,7 @@ namespace LD30
 			base.Initialize(position);
 			this.health = 1;
 			// Random phase so several shooters do not orbit in step.
-			this.targetOffset = Calc.NextFloat(Calc.Random, 6.28318548f);
+			this.targetOffset = Calc.NextFloat(Calc.Random, MathHelper.TwoPi);
 			// Holds itself 320 to 360 units from the player, unlike the other enemies, which close
 			// in.
 			this.targetDistance = Calc.Range(Calc.Random, 320, 360);
@@ -53,7 +53,7 @@ namespace LD30
 				if (this.targetPlayer != null)
 				{
 					// Orbit phase moves at a quarter turn per second.
-					this.targetOffset += Engine.DeltaTime * 3.14159274f / 2f;
+					this.targetOffset += Engine.DeltaTime * MathHelper.Pi / 2f;
 					// Preferred distance swings 16 units either way around targetDistance.
 					float dist = this.targetDistance + (float)Math.Sin((double)this.targetOffset) * 16f;
 					// Unit vector from the player to the shooter; the wanted point lies along it
@@ -61,7 +61,7 @@ namespace LD30
 					Vector2 from = Calc.SafeNormalize(this.Position - this.targetPlayer.Position, 1f);
 					Vector2 wanted = this.targetPlayer.Position + from * dist;
 					// Adds up to 16 units of sideways drift so it does not sit still on the ring.
-					wanted += new Vector2(-from.Y, from.X) * (float)Math.Cos(Math.Sin((double)(this.targetOffset / 4f)) * 2f * 3.14159274f) * 16f;
+					wanted += new Vector2(-from.Y, from.X) * (float)Math.Cos(Math.Sin((double)(this.targetOffset / 4f)) * 2f * MathHelper.Pi) * 16f;
 					// Heads for the wanted point at 400 times the distance multiplier, so a far
 					// shooter closes fast.
 					this.Speed = Calc.Approach(this.Speed, Calc.SafeNormalize(wanted - this.Position, 400f * base.GetSpeedMultiplier()), 4000f * Engine.DeltaTime);
@@ -86,7 +86,7 @@ namespace LD30
                 this.scaleSine.Rate /= 5f;
                 // Same firing rules as the fighter: alive, a seen player not in state 4, and
                 // within 800 units.
-                if (!this.Dead && this.targetPlayer != null && this.targetPlayer.State.State != 4)
+                if (!this.Dead && this.targetPlayer != null && this.targetPlayer.State.State != Player.ST_DEAD)
                 {
                     if ((this.Position - this.targetPlayer.Position).LengthSquared() <= 640000f)
                     {

@@ -78,7 +78,7 @@ namespace LD30
 				}
 			}
 			this.Position += this.Speed * Engine.DeltaTime;
-			this.rotation += 6.28318548f * Engine.DeltaTime;
+			this.rotation += MathHelper.TwoPi * Engine.DeltaTime;
 			this.animTimer += 20f * Engine.DeltaTime;
 			// animTimer wraps after 2, so only frames 0 to 2 of the four are used.
 			if ((int)this.animTimer > 2)
