@@ -42,7 +42,7 @@ namespace LD30 {
 			Add(scaleWiggler = Wiggler.Create(0.5f, 3f, null, null, false, false));
 			angle = Calc.NextAngle(Calc.Random);
 			// Spin rate is 90 to 200 degrees per second, in a random direction.
-			rotate = (Calc.Range(Calc.Random, MathHelper.PiOver2, 3.49065852f) * (float)Calc.Choose(Calc.Random, 1, -1));
+			rotate = (Calc.Range(Calc.Random, MathHelper.PiOver2, 3.49065852f) * Calc.Choose(Calc.Random, 1, -1));
 		}
 
 		public override void Added(Scene scene) {

@@ -44,20 +44,20 @@ namespace LD30
 			this.targetSpeed = Vector2.Zero;
 			if (!this.Dead)
 			{
-				Player entity = base.Scene.Tracker.GetEntity<Player>();
-				if (entity != null)
+				Player player = base.Scene.Tracker.GetEntity<Player>();
+				if (player != null)
 				{
 					if (this.chargeState == 0)
 					{
-						this.targetSpeed = Calc.SafeNormalize(entity.Position - this.Position, 200f * base.GetSpeedMultiplier());
+						this.targetSpeed = Calc.SafeNormalize(player.Position - this.Position, 200f * base.GetSpeedMultiplier());
 						// Sideways sine term gives a weaving approach instead of a straight line.
-						this.targetSpeed += Calc.SafeNormalize(Calc.Perpendicular(entity.Position - this.Position), this.sine.Value * 200f);
+						this.targetSpeed += Calc.SafeNormalize(Calc.Perpendicular(player.Position - this.Position), this.sine.Value * 200f);
 						// After a dash the 0.8 s counter must run out before it can charge again.
 						if (this.chargeCounter > 0f)
 						{
 							this.chargeCounter -= Engine.DeltaTime;
 						}
-						else if (Vector2.DistanceSquared(entity.Position, this.Position) <= 122500f)
+						else if (Vector2.DistanceSquared(player.Position, this.Position) <= 122500f)
 						{
 							this.scaleWiggler.Start();
 							this.angleWiggler.Start();
@@ -73,7 +73,7 @@ namespace LD30
 					{
 						// Turns toward the player by a fixed 3.49 per frame, not scaled by time,
 						// so aim keeps up during the 0.3 s wind-up.
-						this.lookAngle = Calc.AngleApproach(this.lookAngle, Calc.Angle(entity.Position - this.Position), 3.49065852f);
+						this.lookAngle = Calc.AngleApproach(this.lookAngle, Calc.Angle(player.Position - this.Position), 3.49065852f);
 						this.chargeCounter -= Engine.DeltaTime;
 						if (this.chargeCounter <= 0f)
 						{
@@ -164,7 +164,6 @@ namespace LD30
 			base.Scene.CreateAndAdd<Explosion>().Initialize(this.Position);
 			base.Remove(this.deathCoroutine);
 			this.RemoveSelf();
-			yield break;
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace LD30
 			// since percent is zero until then.
 			if (delay > 0f)
 			{
-				Alarm.Set(this, delay, new System.Action(this.SetTween), Alarm.AlarmMode.Oneshot);
+				Alarm.Set(this, delay, this.SetTween, Alarm.AlarmMode.Oneshot);
 				return;
 			}
 			this.SetTween();
@@ -42,8 +42,8 @@ namespace LD30
 			this.Visible = true;
 			Tween tween = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeOut, Duration, true);
 			base.Add(tween);
-			tween.OnUpdate = new System.Action<Tween>(this.UpdateTween);
-			tween.OnComplete = new System.Action<Tween>(this.EndTween);
+			tween.OnUpdate = this.UpdateTween;
+			tween.OnComplete = this.EndTween;
 		}
 		public void UpdateTween(Tween tween)
 		{

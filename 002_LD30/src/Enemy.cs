@@ -11,8 +11,8 @@ namespace LD30
 		{
 			// Every enemy registers both handlers here; subclasses override OnHit and OnCollide
 			// instead of adding their own components.
-			base.Add(new Hittable(new System.Action<Vector2, bool>(this.OnHit)));
-			base.Add(new PlayerCollider(new System.Action<Player>(this.OnCollide)));
+			base.Add(new Hittable(this.OnHit));
+			base.Add(new PlayerCollider(this.OnCollide));
 		}
 		public virtual void Initialize(Vector2 position)
 		{
@@ -36,16 +36,16 @@ namespace LD30
 		/// </summary>
 		public float GetSpeedMultiplier()
 		{
-			Player entity = base.Scene.Tracker.GetEntity<Player>();
-			if (entity == null)
+			Player player = base.Scene.Tracker.GetEntity<Player>();
+			if (player == null)
 			{
 				return 1f;
 			}
 			// Clamped on squared distance to skip a square root: 160000 is 400 squared and 4000000
 			// is 2000 squared.
-			float val = MathHelper.Clamp((entity.Position - this.Position).LengthSquared(), 160000f, 4000000f);
+			float distanceSqr = MathHelper.Clamp((player.Position - this.Position).LengthSquared(), 160000f, 4000000f);
 			// 3840000 is the width of the clamped range, so the lerp factor runs from 0 to 1.
-			return MathHelper.Lerp(1f, 8f, (val - 160000f) / 3840000f);
+			return MathHelper.Lerp(1f, 8f, (distanceSqr - 160000f) / 3840000f);
 		}
 	}
 }

@@ -84,12 +84,12 @@ namespace LD30
 		}
 		public override void Render()
 		{
-			Player entity = base.Scene.Tracker.GetEntity<Player>();
-			if (entity != null)
+			Player player = base.Scene.Tracker.GetEntity<Player>();
+			if (player != null)
 			{
 				int prevScale = this.scaleX;
 				// Mirrors the sprite to face the player; the wiggle plays only when it flips.
-				this.scaleX = ((entity.X < base.X) ? -1 : 1);
+				this.scaleX = ((player.X < base.X) ? -1 : 1);
 				if (this.scaleX != prevScale)
 				{
 					this.scaleWiggler.Start();
@@ -109,16 +109,13 @@ namespace LD30
 			Vector2 origin = new Vector2(32f, 32f);
 			if (this.aboutToShoot)
 			{
-				Draw.Texture(this.focusTexture[(int)this.focusTimer], this.Position, Color.White, origin, new Vector2((float)this.scaleX, 1f) * scale, rotation);
-				Subtexture[] array = this.shotTexture;
+				Draw.Texture(this.focusTexture[(int)this.focusTimer], this.Position, Color.White, origin, new Vector2(this.scaleX, 1f) * scale, rotation);
 				// Shot frame changes every rendered frame, so the flicker follows frame rate, not
 				// time.
-				int num = this.timer;
-				this.timer = num + 1;
-				Draw.Texture(array[(num % 2 == 0) ? 1 : 0], this.Position, Color.White, origin, new Vector2((float)this.scaleX, 1f) * scale, rotation);
+				Draw.Texture(this.shotTexture[(this.timer++ % 2 == 0) ? 1 : 0], this.Position, Color.White, origin, new Vector2(this.scaleX, 1f) * scale, rotation);
 				return;
 			}
-			Draw.Texture(this.texture[0], this.Position, Color.White, origin, new Vector2((float)this.scaleX, 1f) * scale, rotation);
+			Draw.Texture(this.texture[0], this.Position, Color.White, origin, new Vector2(this.scaleX, 1f) * scale, rotation);
 		}
 		internal override void OnHit(Vector2 force, bool beam)
 		{
@@ -145,7 +142,6 @@ namespace LD30
 			base.Scene.CreateAndAdd<Explosion>().Initialize(this.Position);
 			base.Remove(this.deathCoroutine);
 			this.RemoveSelf();
-			yield break;
 		}
 		public IEnumerator Attack()
 		{
@@ -170,8 +166,7 @@ namespace LD30
                         this.scaleWiggler.Start();
                         // Recoils away from the player at 500 per frame of firing.
                         this.Speed = Calc.SafeNormalize(this.Position - this.targetPlayer.Position, 500f);
-                        ShooterBullet bullet;
-                        bullet = base.Scene.CreateAndAdd<ShooterBullet>();
+                        ShooterBullet bullet = base.Scene.CreateAndAdd<ShooterBullet>();
                         bullet.Initialize(this.Position);
                         bullet.Shoot(Calc.SafeNormalize(this.targetPlayer.Position - this.Position));
                     }

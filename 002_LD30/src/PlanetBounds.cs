@@ -137,10 +137,10 @@ namespace LD30
 					Color = Color.Aqua;
 					// When the whole second changes, the planet wiggles once per second of
 					// countdown.
-					int num = (int)Time;
+					int second = (int)Time;
 					if (Time > 0f)
 						Time -= Engine.DeltaTime;
-					if (num != (int)Time)
+					if (second != (int)Time)
 						Planet.Wiggle();
 
 					// In the last 1.5 seconds time slows to as low as 0.4 speed; at Time 0.75 it

@@ -49,9 +49,9 @@ namespace LD30
 		{
 			// The orb's scale grows from 0.2 to 1 in the first half of the flight and falls to 0
 			// at the end.
-			float alpha = percent < 0.5f ? 0.2f + percent * 2f * 0.8f : 1f - (percent - 0.5f) * 2f;
+			float scale = percent < 0.5f ? 0.2f + percent * 2f * 0.8f : 1f - (percent - 0.5f) * 2f;
 
-			Draw.Texture(LD30Game.Atlas["powerorb"], Position, Color.White, new Vector2(64, 64), alpha, rotation + percent*(float)Math.PI);
+			Draw.Texture(LD30Game.Atlas["powerorb"], Position, Color.White, new Vector2(64, 64), scale, rotation + percent*(float)Math.PI);
 		}
 	}
 }

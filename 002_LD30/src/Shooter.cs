@@ -55,13 +55,13 @@ namespace LD30
 					// Orbit phase moves at a quarter turn per second.
 					this.targetOffset += Engine.DeltaTime * MathHelper.Pi / 2f;
 					// Preferred distance swings 16 units either way around targetDistance.
-					float dist = this.targetDistance + (float)Math.Sin((double)this.targetOffset) * 16f;
+					float dist = this.targetDistance + (float)Math.Sin(this.targetOffset) * 16f;
 					// Unit vector from the player to the shooter; the wanted point lies along it
 					// at distance dist.
 					Vector2 from = Calc.SafeNormalize(this.Position - this.targetPlayer.Position, 1f);
 					Vector2 wanted = this.targetPlayer.Position + from * dist;
 					// Adds up to 16 units of sideways drift so it does not sit still on the ring.
-					wanted += new Vector2(-from.Y, from.X) * (float)Math.Cos(Math.Sin((double)(this.targetOffset / 4f)) * 2f * MathHelper.Pi) * 16f;
+					wanted += new Vector2(-from.Y, from.X) * (float)Math.Cos(Math.Sin(this.targetOffset / 4f) * 2f * MathHelper.Pi) * 16f;
 					// Heads for the wanted point at 400 times the distance multiplier, so a far
 					// shooter closes fast.
 					this.Speed = Calc.Approach(this.Speed, Calc.SafeNormalize(wanted - this.Position, 400f * base.GetSpeedMultiplier()), 4000f * Engine.DeltaTime);
@@ -109,10 +109,10 @@ namespace LD30
 		{
 			float scale = 1.2f + 0.05f * this.scaleSine.Value + 0.4f * this.scaleWiggler.Value;
 			this.angle = 0f;
-			Player entity = base.Scene.Tracker.GetEntity<Player>();
-			if (entity != null)
+			Player player = base.Scene.Tracker.GetEntity<Player>();
+			if (player != null)
 			{
-				this.angle = (float)Math.Atan2((double)(entity.Y - base.Y), (double)(entity.X - base.X));
+				this.angle = (float)Math.Atan2(player.Y - base.Y, player.X - base.X);
 			}
 			if (this.Dead)
 			{
@@ -150,7 +150,7 @@ namespace LD30
 					Sounds.HitEnemy.Play();
 				}
 				this.Dead = true;
-				Alarm.Set(this, 0.3f, new System.Action(this.Die), Alarm.AlarmMode.Oneshot);
+				Alarm.Set(this, 0.3f, this.Die, Alarm.AlarmMode.Oneshot);
 			}
 		}
 		internal override void OnCollide(Player player)

@@ -25,7 +25,7 @@ namespace LD30
 			// Drawn in front of other entities.
 			this.Depth = -10000;
 			this.Collider = new Hitbox(32f, 32f, -16f, -16f);
-			base.Add(new PlayerCollider(new System.Action<Player>(this.OnCollide)));
+			base.Add(new PlayerCollider(this.OnCollide));
 			this.texture = new Subtexture[4];
 			this.texture[0] = LD30Game.Atlas["Bullets/shot0"];
 			this.texture[1] = LD30Game.Atlas["Bullets/shot1"];
