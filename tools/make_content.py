@@ -102,7 +102,7 @@ def font(path, size, face="DejaVuSans", sheet_w=512):
 
 
 def ludumdare21():
-    c = os.path.join(ROOT, "003_LudumDare21", "Content")
+    c = os.path.join(ROOT, "LudumDare21", "Content")
     font(os.path.join(c, "GFX", "ScoreFont.xnb"), 16)
     sizes = {
         "player": (96, 96, (240, 150, 40, 255)),   # 12x16 frames, 8 a row, frames 0..47
@@ -152,7 +152,7 @@ def atlas(folder, name, width, height, groups):
 
 
 def ld30():
-    c = os.path.join(ROOT, "002_LD30", "Content")
+    c = os.path.join(ROOT, "LD30", "Content")
     nums = lambda fmt, n, first=0: [fmt % i for i in range(first, first + n)]
     atlas(c, "Atlas", 1280, 1024, [
         (["Bullets/beam0", "Bullets/beam1", "Bullets/beam2"], 1280, 240, (255, 240, 120, 200)),

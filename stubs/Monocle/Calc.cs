@@ -1,4 +1,4 @@
-// Stand-in for the Monocle engine that 002_LD30 is written against, which the project does not
+// Stand-in for the Monocle engine that LD30 is written against, which the project does not
 // hold: only what the game calls, written from its calls. See README.
 using System;
 using Microsoft.Xna.Framework;
