@@ -211,7 +211,7 @@ namespace LD30
 			if (LD30Game.ShowMouse)
 			{
 				// The cursor points away from the screen centre, where the player ship is drawn.
-				Draw.Texture(cursor, new Vector2((float)MInput.Mouse.X, (float)MInput.Mouse.Y), Color.White, new Vector2(31, 31), 1f, Calc.Angle(new Vector2(Engine.Width / 2, Engine.Height / 2) - MInput.Mouse.Position));
+				Draw.Texture(cursor, new Vector2(MInput.Mouse.X, MInput.Mouse.Y), Color.White, new Vector2(31, 31), 1f, Calc.Angle(new Vector2(Engine.Width / 2, Engine.Height / 2) - MInput.Mouse.Position));
 			}
 			Draw.SpriteBatch.End();
 		}

@@ -98,7 +98,7 @@ namespace LudumDare21
 
         public override void Render(SpriteBatch spriteBatch, float addDepth, XPoint position = default(XPoint))
         {
-            spriteBatch.Draw(Assets.TexClouds, (Vector2)(position + Position), 
+            spriteBatch.Draw(Assets.TexClouds, position + Position, 
                 clip, Color, Rotation, Origin, Scale, effects, 
                 base.Entity.Depth + addDepth);
         }

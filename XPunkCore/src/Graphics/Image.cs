@@ -20,7 +20,7 @@ namespace XPunk.Core.Graphics
         public override void Render(SpriteBatch spriteBatch, float addDepth, XPoint position = default(XPoint))
         {
             // ClipRect picks the source region. Depth is the entity's depth plus addDepth.
-            spriteBatch.Draw(texture, (Vector2)(position + Position), ClipRect, Color, Rotation, Origin, Scale, effects, entity.Depth + addDepth);
+            spriteBatch.Draw(texture, position + Position, ClipRect, Color, Rotation, Origin, Scale, effects, entity.Depth + addDepth);
             return;
         }
 

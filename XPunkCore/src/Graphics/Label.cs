@@ -117,7 +117,7 @@ namespace XPunk.Core.Graphics
         {
             // Draws at owner offset + Position + alignment offset. Depth is the entity's depth
             // plus addDepth, so the label must be attached.
-            spriteBatch.DrawString(spriteFont, text, (Vector2)(position + Position) + offset, Color, Rotation, Origin, Scale, effects, entity.Depth + addDepth);
+            spriteBatch.DrawString(spriteFont, text, position + Position + offset, Color, Rotation, Origin, Scale, effects, entity.Depth + addDepth);
         }
     }
 }

@@ -127,7 +127,7 @@ namespace XPunk.Core.Graphics
 		{
 			// Frame indexes clipRects directly, so it must stay below the number of whole frames
 			// in the texture.
-			spriteBatch.Draw (texture, (Vector2)(position + Position), clipRects[Frame], Color, Rotation, Origin, Scale, effects, entity.Depth + addDepth);
+			spriteBatch.Draw (texture, position + Position, clipRects[Frame], Color, Rotation, Origin, Scale, effects, entity.Depth + addDepth);
 		}
 
 		private class Animation
